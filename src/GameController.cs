@@ -113,6 +113,7 @@ public class GameController : MonoBehaviour
         {
             Destroy(go);
         }
+        sharks.Clear();
         startstate = true;
         Time.timeScale = 0.0f;
         startPanel.SetActive(true);

@@ -256,8 +256,9 @@ public static class Engine
             for (int j = i + 1; j < colliders.Count; j++)
             {
                 CircleCollider2D a = colliders[i], b = colliders[j];
-                if (Vector3.Distance(a.transform.position, b.transform.position) >= a.radius + b.radius
-                    || !now.Add((a, b)) || touching.Contains((a, b))) continue;
+                if (Vector3.Distance(a.transform.position, b.transform.position) >= a.radius + b.radius) continue;
+                now.Add((a, b));
+                if (touching.Contains((a, b))) continue;
                 Send(a.gameObject.components.OfType<MonoBehaviour>(), "OnCollisionEnter2D", new Collision2D { collider = b });
                 Send(b.gameObject.components.OfType<MonoBehaviour>(), "OnCollisionEnter2D", new Collision2D { collider = a });
             }

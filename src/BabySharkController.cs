@@ -49,10 +49,10 @@ public class BabySharkController : MonoBehaviour
 
         selfLocation.x = selfTransform.position.x;
         selfLocation.y = selfTransform.position.y;
-        Vector2 absDist = (playerLocation - selfLocation).normalized;
+        Vector2 toPlayer = (playerLocation - selfLocation).normalized;
 
         // The force is scaled by the physics step, so thrust acts as a per-second rate.
-        rb2d.AddForce(thrust * 1000 * Time.fixedDeltaTime * absDist);
+        rb2d.AddForce(thrust * 1000 * Time.fixedDeltaTime * toPlayer);
         // Sprite change
         if(rb2d.velocity.x > 0)
         {
@@ -72,11 +72,11 @@ public class BabySharkController : MonoBehaviour
             biteAuSource.Play();
             // These positions come from the last FixedUpdate, so the recoil uses the previous
             // step's heading.
-            Vector2 absDist = (playerLocation - selfLocation).normalized;
+            Vector2 toPlayer = (playerLocation - selfLocation).normalized;
 
 
             // The negative sign pushes the shark back away from the player after a bite.
-            rb2d.AddForce(-75000 * absDist);
+            rb2d.AddForce(-75000 * toPlayer);
 
             collision.gameObject.GetComponent<PlayerController>().TakeDamage(collision);
 

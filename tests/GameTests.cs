@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// One test a job, through the start. The engine stand-in is static, so they stay in one class.
+// One test per feature, through the start. The engine stand-in is static, so they stay in one class.
 public class GameTests
 {
     private static Vector3 At(float x, float y) => new Vector3(x, y, 0);
